@@ -153,19 +153,19 @@ namespace AppServerClient
         /// </summary>
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] misParametros;
-            if (!(Data is DBNull))
-            {
-                misParametros = (object[])Data;
-            }
-            else
-            {
-                misParametros = new object[1];
-                misParametros[0] = "";
-
-            }
+            object[] misParametros = null;
             try
             {
+                if (!(Data is DBNull))
+                {
+                    misParametros = (object[])Data;
+                }
+                else
+                {
+                    misParametros = new object[1];
+                    misParametros[0] = "";
+
+                }
                 return com.AS_DataRequest(ProviderName, misParametros);
 
             }
