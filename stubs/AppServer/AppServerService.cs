@@ -51,16 +51,24 @@ namespace AppServer
         }
 
         /// <summary>
-        /// Runs sql with values bound as @p1, @p2...; returns each result row's fields joined by tabs.
+        /// A command of sql with values bound as @p1, @p2...
         /// </summary>
-        static List<string> Rows(string sql, IEnumerable<object> values)
+        static SqliteCommand Command(string sql, IEnumerable<object> values)
         {
             SqliteCommand command = new SqliteCommand(sql, Db);
             int n = 0;
             foreach (object value in values)
                 command.Parameters.AddWithValue("@p" + ++n, value);
+            return command;
+        }
+
+        /// <summary>
+        /// Runs sql with values bound as @p1, @p2...; returns each result row's fields joined by tabs.
+        /// </summary>
+        static List<string> Rows(string sql, IEnumerable<object> values)
+        {
             List<string> rows = new List<string>();
-            using (SqliteDataReader reader = command.ExecuteReader())
+            using (SqliteDataReader reader = Command(sql, values).ExecuteReader())
                 while (reader.Read())
                     rows.Add(string.Join("\t", Enumerable.Range(0, reader.FieldCount).Select(i => Convert.ToString(reader.GetValue(i)))));
             return rows;
@@ -174,12 +182,7 @@ namespace AppServer
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
         {
             object value = Params;
-            Params = Run(() =>
-            {
-                SqliteCommand command = new SqliteCommand(CommandText, Db);
-                command.Parameters.AddWithValue("@p1", value);
-                return command.ExecuteNonQuery();
-            });
+            Params = Run(() => Command(CommandText, new[] { value }).ExecuteNonQuery());
         }
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
