@@ -328,18 +328,17 @@ namespace AppServerClient
             }
             catch (CommunicationException c)
             {
-                // A lost connection here returns 0 with the error text, the same code as a
-                // successful login, so callers cannot tell the two apart from the return value
-                // alone.
+                // A lost connection or a timeout returns 1 with the error text, as a refused
+                // login does, so InicializaServer does not retry on a session that never logged in.
                 p_data_out = 0;
                 p_txtError = c.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException t)
             {
                 p_data_out = 0;
                 p_txtError = t.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ef)
             {
@@ -587,14 +586,17 @@ namespace AppServerClient
 
         IAppServerWcf com;
         /// <summary>
-        /// Builds a new channel each time it is called; the old channel in com is replaced without
-        /// being closed. The address values are kept so InicializaServer can rebuild with the same
-        /// values.
+        /// Builds a new channel each time it is called; the old channel in com is aborted first.
+        /// The address values are kept so InicializaServer can rebuild with the same values.
         /// </summary>
         public void  Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IAppServerWcf>(valueA, valueB).Channel;
         }
 

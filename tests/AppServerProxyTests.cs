@@ -77,6 +77,9 @@ namespace AppServerClient.Tests
             Assert.Equal("usuario", ((object[])dataOut)[0]);
             Assert.Equal(1, Connect().ProgramLogin(new object[] { "usuario", "mala" }, out dataOut, out error));
             Assert.Equal("Wrong user or password", error);
+            AppServerProxy dropped = LoggedIn();
+            host.Abort();
+            Assert.Equal(1, dropped.ProgramLogin(new object[] { "usuario", "clave" }, out dataOut, out error));
         }
 
         [Fact]
