@@ -589,22 +589,22 @@ namespace AppServerClient
         /// Builds a new channel each time it is called; the old channel in com is aborted first.
         /// The address values are kept so InicializaServer can rebuild with the same values.
         /// </summary>
-        public void  Set_Appserver(string valueA, string valueB)
+        public void  Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<IAppServerWcf>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IAppServerWcf>(host, port).Channel;
         }
 
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
         /// <summary>
         /// Rebuilds the channel, then replays the stored login. This only works after Set_Appserver
         /// and one ProgramLogin have run; otherwise the stored values are null. A result of 1 means
@@ -612,7 +612,7 @@ namespace AppServerClient
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             if ((1 == ProgramLogin(g_data_in, out g_data_out, out g_Txterror)))
             {

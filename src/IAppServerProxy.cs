@@ -16,7 +16,7 @@ namespace AppServerClient
         /// <summary>
         /// Must be called first; it creates the channel every other member uses.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         Int32 ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         Int32 Generic(object pDataIN, out object pDataOUT);

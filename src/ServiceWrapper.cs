@@ -4,15 +4,15 @@ namespace KactusDiscovery
 {
     /// <summary>
     /// Opens a session channel of contract T to the application server at
-    /// net.tcp://{valueA}:{valueB}/, valueA being its host and valueB its TCP port.
+    /// net.tcp://{host}:{port}/, port being its TCP port.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + host + ":" + port + "/"));
             Channel = factory.CreateChannel();
         }
     }
