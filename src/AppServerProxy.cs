@@ -44,7 +44,7 @@ namespace AppServerClient
             {
                 throw new COMException(e.Message); 
             }
-            catch (CommunicationException EX)
+            catch (CommunicationException)
             {
                 // Rebuilds the channel and replays the last login before the single retry. If the
                 // retry fails too, that exception leaves this method without being wrapped.
@@ -60,7 +60,7 @@ namespace AppServerClient
                     return applyUpdatesReturn;
                 }
             }
-            catch (TimeoutException t)
+            catch (TimeoutException)
             {
                 // A timeout gets the same reconnect and single retry as a dropped connection.
                 InicializaServer();
@@ -126,7 +126,7 @@ namespace AppServerClient
             {
                 throw new COMException(e.Message);
             }
-            catch (CommunicationException a)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 // Params is reset after the retry as well, so the caller sees the same shape on
@@ -135,7 +135,7 @@ namespace AppServerClient
                 Params = "";
                 return retRecord;
             }
-            catch (TimeoutException t)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object retRecord = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref myParam, ref OwnerData);
@@ -173,7 +173,7 @@ namespace AppServerClient
             {
                 throw new COMException(e.Message);
             }
-            catch (CommunicationException u)
+            catch (CommunicationException)
             {
                 // Only a dropped connection is retried here; a timeout is reported with the
                 // session-expired text in Message.
@@ -201,7 +201,7 @@ namespace AppServerClient
             {
                 throw new COMException(e.Message);
             }
-            catch (CommunicationException l)
+            catch (CommunicationException)
             {
                 // Reconnects, logs in again and retries once, as in AS_DataRequest.
                 InicializaServer();
@@ -226,7 +226,7 @@ namespace AppServerClient
             {
                 throw new COMException(e.Message);
             }
-            catch (CommunicationException l)
+            catch (CommunicationException)
             {
                 // Reconnects and retries once. OwnerData carries whatever the failed attempt left
                 // in it.
@@ -252,7 +252,7 @@ namespace AppServerClient
             {
                 throw new COMException(e.Message);
             }
-            catch (CommunicationException l)
+            catch (CommunicationException)
             {
                 // Reconnects and retries once; a timeout is not retried.
                 InicializaServer();
@@ -557,7 +557,7 @@ namespace AppServerClient
                 throw new COMException(e.Message);
 
             }
-            catch (CommunicationException u)
+            catch (CommunicationException)
             {
                 // If the replayed login returns 1, InicializaServer throws the login error text,
                 // and the SQL is not retried.
@@ -568,7 +568,7 @@ namespace AppServerClient
                 pDataOUT = myDataOUT;
                 return wcfOUT;
             }
-            catch (TimeoutException t)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object[] myDataIN = (object[])pDataIN;
