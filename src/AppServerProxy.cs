@@ -459,9 +459,9 @@ namespace AppServerClient
                 // pArrPrograma must be an object[]; any other type throws InvalidCastException,
                 // which is reported as a COMException.
                 object[] myDataIN = (object[])pArrPrograma;
-                object[] retWcfTwo;
-                this.com.BuscarPathProgramaArreglo(myDataIN, pStParams, pStTipUsua, pStCodUsua, out retWcfTwo);
-                pDataOUT = retWcfTwo;
+                object[] retWcfOut;
+                this.com.BuscarPathProgramaArreglo(myDataIN, pStParams, pStTipUsua, pStCodUsua, out retWcfOut);
+                pDataOUT = retWcfOut;
             }
             catch (FaultException e)
             {
