@@ -486,8 +486,7 @@ namespace AppServerClient
             try
             {
                 object[] myDataIN = (object[])pDataIN;
-                int k = this.com.GenerarRMT(myDataIN);
-                return k;
+                return this.com.GenerarRMT(myDataIN);
             }
             catch (FaultException e)
             {
