@@ -99,9 +99,8 @@ namespace AppServerClient
 
             //Convierto Params a object, si prodía venir como string.
             object[] myParam;
-            // DBNull was already turned into "" above, so the DBNull test here never matters. Any
-            // non-array value, for example "", is wrapped as a one-element array such as { "" }.
-            if (Params is object[] && !(Params is DBNull))
+            // Any non-array value, for example "", is wrapped as a one-element array such as { "" }.
+            if (Params is object[])
             {
                 myParam = (object[])Params;
             }
